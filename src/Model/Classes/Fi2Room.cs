@@ -106,6 +106,7 @@ namespace Fi2NG.Model.Classes
             // than stale values.
             BTA = 0; BRA = 0; NTA = 0;
             _BTA = 0; _BRA = 0; _NTA = 0;
+            bta_region = null; bra_region = null; nta_region = null;
 
             if (PreviewRegions.Count > 0)
             {
