@@ -298,12 +298,11 @@ namespace Autodesk.Revit.DB
     {
         protected ElementBinding(CategorySet categories) { Categories = categories; }
 
-        public CategorySet Categories { get; set; }
+        public CategorySet Categories { get; }
     }
 
     public class InstanceBinding : ElementBinding
     {
-        public InstanceBinding() : base(new CategorySet()) { }
         public InstanceBinding(CategorySet categories) : base(categories) { }
     }
 

@@ -46,13 +46,10 @@ namespace Autodesk.Revit.DB
     {
         private readonly Curve curve;
 
-        internal BoundarySegment(Curve curve, ElementId elementId)
+        internal BoundarySegment(Curve curve)
         {
             this.curve = curve;
-            ElementId = elementId;
         }
-
-        public ElementId ElementId { get; }
 
         public Curve GetCurve() => curve;
     }
@@ -68,7 +65,7 @@ namespace Autodesk.Revit.DB
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
         {
             return LoopsAt(options.SpatialElementBoundaryLocation)
-                .Select(loop => (IList<BoundarySegment>)loop.Select((p, i) => new BoundarySegment(Line.CreateBound(p, loop[(i + 1) % loop.Count]), ElementId.InvalidElementId)).ToList())
+                .Select(loop => (IList<BoundarySegment>)loop.Select((p, i) => new BoundarySegment(Line.CreateBound(p, loop[(i + 1) % loop.Count]))).ToList())
                 .ToList();
         }
 
@@ -91,11 +88,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class HostObject : Element
-    {
-    }
-
-    public class Wall : HostObject
+    public class Wall : Element
     {
         public double Width { get; internal set; }
     }

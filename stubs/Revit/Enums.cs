@@ -35,25 +35,25 @@ namespace Autodesk.Revit.DB
         WALL_KEY_REF_PARAM,
     }
 
-    public enum StorageType { None, Integer, Double, String, ElementId }
+    public enum StorageType { Integer, Double, String, ElementId }
 
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Error }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed }
 
-    public enum SpatialElementBoundaryLocation { Finish, Center, CoreBoundary, CoreCenter }
+    public enum SpatialElementBoundaryLocation { Finish, Center }
 
-    public enum ElementOnPhaseStatus { None, Past, Existing, Demolished, New, Temporary, Future }
+    public enum ElementOnPhaseStatus { Existing, Demolished, New, Future }
 
-    public enum PhaseStatusPresentation { DontShow, ShowByCategory, Overridden }
+    public enum PhaseStatusPresentation { DontShow, ShowByCategory }
 
-    public enum ViewFamily { Invalid, FloorPlan, CeilingPlan, AreaPlan, Section, Elevation, Drafting, Legend, Sheet }
+    public enum ViewFamily { FloorPlan, CeilingPlan }
 
-    public enum ViewDuplicateOption { Duplicate, AsDependent, WithDetailing }
+    public enum ViewDuplicateOption { Duplicate }
 
-    public enum ImageFileType { BMP, JPEGLossless, PNG, TARGA, TIFF }
+    public enum ImageFileType { PNG, TIFF }
 
     public enum ImageResolution { DPI_72, DPI_150, DPI_300, DPI_600 }
 
-    public enum ExportRange { CurrentView, VisibleRegionOfCurrentView, SetOfViews }
+    public enum ExportRange { CurrentView, SetOfViews }
 
     public enum ZoomFitType { FitToPage, Zoom }
 }

@@ -39,12 +39,11 @@ namespace Autodesk.Revit.UI
         internal UIDocument(Document document, Autodesk.Revit.DB.View activeView)
         {
             Document = document;
-            ActiveView = activeView;
+            ActiveGraphicalView = activeView;
         }
 
         public Document Document { get; }
-        public Autodesk.Revit.DB.View ActiveView { get; set; }
-        public Autodesk.Revit.DB.View ActiveGraphicalView => ActiveView;
+        public Autodesk.Revit.DB.View ActiveGraphicalView { get; }
         public Selection.Selection Selection { get; } = new Selection.Selection();
 
         /// <summary>
@@ -81,9 +80,9 @@ namespace Autodesk.Revit.UI.Selection
 
 namespace Autodesk.Revit.Attributes
 {
-    public enum TransactionMode { Automatic, Manual, ReadOnly }
+    public enum TransactionMode { Manual }
 
-    public enum RegenerationOption { Automatic, Manual }
+    public enum RegenerationOption { Manual }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class TransactionAttribute : Attribute

@@ -47,7 +47,7 @@ namespace Fi2NG.Tests
             using (TestModel model = new TestModel())
             {
                 XYZ a = new XYZ(0, 0, 0), b = new XYZ(10, 0, 0), c = new XYZ(10, 5, 0), d = new XYZ(0, 5, 0);
-                BoundarySegment Segment(XYZ from, XYZ to) => new BoundarySegment(Line.CreateBound(from, to), ElementId.InvalidElementId);
+                BoundarySegment Segment(XYZ from, XYZ to) => new BoundarySegment(Line.CreateBound(from, to));
                 List<BoundarySegment> segments = new List<BoundarySegment> { Segment(a, b), Segment(d, c), Segment(a, d), Segment(b, c) };
 
                 IList<Curve> chain = SDK_CurveUtils.GetContiguousCurvesFromSelectedCurveElements(model.Doc, segments, false);
