@@ -102,8 +102,8 @@ namespace Fi2NG.Model.Classes
             }
 
             double val1 = 0; double val2 = 0; double val3 = 0;
-            // Areas reset on every call, so a room that lost all its regions reports zero rather
-            // than stale values.
+            // Areas and regions reset on every call, so a room that lost a region of a class reports
+            // and writes zero for that class rather than stale values.
             BTA = 0; BRA = 0; NTA = 0;
             _BTA = 0; _BRA = 0; _NTA = 0;
             bta_region = null; bra_region = null; nta_region = null;
