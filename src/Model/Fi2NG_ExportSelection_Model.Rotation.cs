@@ -8,9 +8,8 @@ namespace Fi2NG.Model
     partial class Fi2NG_ExportSelection_Model
     {
         /// <summary>
-        /// Shows the rotation the export applies for the chosen options. ByRegionView is checked
-        /// first because it also sets the project-north flag; its rotation depends on each
-        /// region's view, so the text says so.
+        /// Shows the rotation the export applies for the chosen options. ByRegionView's rotation
+        /// depends on each region's view, so the text says so.
         /// </summary>
         public void update_rotation()
         {

@@ -55,11 +55,9 @@ namespace Fi2NG.Model
                     orientation_projectnorth = true;
                     orientation_byregionview = false;
                     break;
-                // Region-view orientation turns on both the project-north and the region-view
-                // flags.
                 case ExportOptions.ExportOrientation.ByRegionView:
                     orientation_internal = false;
-                    orientation_projectnorth = true;
+                    orientation_projectnorth = false;
                     orientation_byregionview = true;
                     break;
                 default:
@@ -82,9 +80,8 @@ namespace Fi2NG.Model
                     export131 = true;
                     export131symetri = false;
                     break;
-                // Any other format falls back to version 1.2.2 with the symmetric flag set.
                 default:
-                    export122 = true;
+                    export122 = false;
                     export131 = false;
                     export131symetri = true;
                     break;

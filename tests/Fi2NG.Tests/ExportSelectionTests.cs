@@ -91,7 +91,9 @@ namespace Fi2NG.Tests
 
                 vm = Open(model, ExportOptions.ExportOrientation.ByRegionView, ExportOptions.ExportFormat.Fi2XMLv131Telsatra);
                 Assert.True(vm.OrientationByRegionView);
+                Assert.False(vm.OrientationProjectNorth);
                 Assert.True(vm.Export131Symetri);
+                Assert.False(vm.Export122);
                 Assert.Equal("per view", vm.XMLRotation);
             }
         }
