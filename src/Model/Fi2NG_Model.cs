@@ -1157,10 +1157,10 @@ namespace Fi2NG.Model
                         cl.Append(c1);
                         cl.Append(c2);
                         curveloops.Add(cl);
-                        // The test uses the first listed room's level and phase, so an Fi2NTA plan
-                        // must exist there; an empty list throws in First() and lands in the
-                        // general failure message.
-                        IList<ViewPlan> floorplanplanlist = GetFloorPlansByAreaType(GetViewFamilyTypeByAreaName("Fi2NTA"), fi2rooms.First().LevelId, fi2rooms.First().PhaseId);
+                        // The test uses the first selected room's level and phase, for which
+                        // CreateFloorPlanByAreaTypes made an Fi2NTA plan; an empty list throws in
+                        // First() and lands in the general failure message.
+                        IList<ViewPlan> floorplanplanlist = GetFloorPlansByAreaType(GetViewFamilyTypeByAreaName("Fi2NTA"), fi2rooms.First(r => r.Selected).LevelId, fi2rooms.First(r => r.Selected).PhaseId);
                         FilledRegion filledRegion = FilledRegion.Create(ConfigurationManager.doc, get_hatch_type().Id, floorplanplanlist.First().Id, curveloops);
                         Parameter idparameter = filledRegion.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomGUID").ParameterName);
                         Parameter areatype = filledRegion.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "PreviewAreaClass").ParameterName);
