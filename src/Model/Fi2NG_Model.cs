@@ -469,7 +469,7 @@ namespace Fi2NG.Model
                 catch
                 {
                     // fall back to a circle marker showing that the loop could not be created from the revit room
-                    filledRegion = create_circle_instead(revit_room, view);
+                    return create_circle_instead(revit_room, view);
                 }
                 // A fallback region made for BTA or BRA is tagged and outlined in orange so it can
                 // be told apart from a true computed shape; for NTA the room boundary is the
@@ -511,7 +511,7 @@ namespace Fi2NG.Model
                     catch
                     {
                         // fall back to a circle marker showing that the loop could not be created from the revit room
-                        filledRegion = create_circle_instead(revit_room, view);
+                        return create_circle_instead(revit_room, view);
                     }
                     if (areaclass != Albenix_Utilities.XmlAreaType.NTA)
                     {
