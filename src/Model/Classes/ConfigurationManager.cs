@@ -288,12 +288,11 @@ namespace Fi2NG.Model.Classes
 
         /// <summary>
         /// Copies the Selected flag, matched by ParameterName, from the given list onto
-        /// customParameters. Entries with no match are not touched, because the loop already skips
-        /// them.
+        /// customParameters. Entries with no match are unselected.
         /// </summary>
         public static void UpdateCustomParameters(IList<StandardParameter> customParamList)
         {
-            foreach (var customParameter in customParameters.Where(p => customParamList.Any(cp => cp.ParameterName == p.ParameterName)))
+            foreach (var customParameter in customParameters)
             {
                 if (customParamList.Any(cp => cp.ParameterName == customParameter.ParameterName))
                 {
