@@ -243,11 +243,13 @@ namespace Fi2NG.Export2Tiff
                             matchingAndNew.Add(matchingOrNewView);
                         }
                     }
-                    // A failed commit still returns the list, so the views in it may have been
-                    // rolled back.
+                    // A failed commit rolls the new views back; the list is emptied so the caller
+                    // reports the failure and exports nothing.
                     if (transaction.Commit() != TransactionStatus.Committed)
                     {
                         Autodesk.Revit.UI.TaskDialog.Show("Failure", "Could Not Create Plan View!");
+                        matchingAndNew.Clear();
+                        createdNewViews = false;
                     }
                 }
             }
