@@ -89,30 +89,30 @@ namespace Fi2NG.Export2Tiff
 
             foreach (var view in views)
             {
-                // 304.8 converts Revit internal feet to millimetres, e.g. a crop box 10 ft wide
-                // gives Length=3048.
-                double length = Math.Round((view.CropBox.Max.X - view.CropBox.Min.X) * 304.8);
-                double width = Math.Round((view.CropBox.Max.Y - view.CropBox.Min.Y) * 304.8);
+                // convert_ft_to_mm converts Revit internal feet to millimetres, e.g. a crop box
+                // 10 ft wide gives Length=3048.
+                double length = Math.Round((view.CropBox.Max.X - view.CropBox.Min.X) * ConfigurationManager.convert_ft_to_mm);
+                double width = Math.Round((view.CropBox.Max.Y - view.CropBox.Min.Y) * ConfigurationManager.convert_ft_to_mm);
 
                 // Without a viewport the insertion point is the crop box minimum in model
                 // millimetres, left unrounded.
-                string positionX = (view.CropBox.Min.X * 304.8).ToString();
-                string positionY = (view.CropBox.Min.Y * 304.8).ToString();
+                string positionX = (view.CropBox.Min.X * ConfigurationManager.convert_ft_to_mm).ToString();
+                string positionY = (view.CropBox.Min.Y * ConfigurationManager.convert_ft_to_mm).ToString();
 
                 // When the view is placed on a sheet, sheet coordinates take priority over model
                 // coordinates.
                 Viewport vp = viewports.FirstOrDefault(x => x.ViewId == view.Id);
                 if (vp != null)
                 {
-                    positionX = (Math.Round(vp.GetBoxOutline().MinimumPoint.X * 304.8)).ToString();
-                    positionY = (Math.Round(vp.GetBoxOutline().MinimumPoint.Y * 304.8)).ToString();
+                    positionX = (Math.Round(vp.GetBoxOutline().MinimumPoint.X * ConfigurationManager.convert_ft_to_mm)).ToString();
+                    positionY = (Math.Round(vp.GetBoxOutline().MinimumPoint.Y * ConfigurationManager.convert_ft_to_mm)).ToString();
 
                     // This overwrites the outline-based values above, so the insertion point is
                     // the sheet position of the model origin.
                     Transform t = vp.GetProjectionToSheetTransform();
 
-                    positionX = (Math.Round(t.OfPoint(XYZ.Zero).X * 304.8)).ToString();
-                    positionY = (Math.Round(t.OfPoint(XYZ.Zero).Y * 304.8)).ToString();
+                    positionX = (Math.Round(t.OfPoint(XYZ.Zero).X * ConfigurationManager.convert_ft_to_mm)).ToString();
+                    positionY = (Math.Round(t.OfPoint(XYZ.Zero).Y * ConfigurationManager.convert_ft_to_mm)).ToString();
                 }
 
                 string[] lines = new string[]
