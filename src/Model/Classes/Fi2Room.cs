@@ -101,7 +101,6 @@ namespace Fi2NG.Model.Classes
                 Status = "";
             }
 
-            double val1 = 0; double val2 = 0; double val3 = 0;
             // Areas and regions reset on every call, so a room that lost a region of a class reports
             // and writes zero for that class rather than stale values.
             BTA = 0; BRA = 0; NTA = 0;
@@ -117,13 +116,9 @@ namespace Fi2NG.Model.Classes
 
                 // Rounded once in internal units here and again after conversion. Example: 107.64
                 // becomes 107.6, then 10.0 in square metres.
-                if (reg_bta != null) { bta_region = reg_bta; val1 = Math.Round(reg_bta.Area, 1); }
-                if (reg_bra != null) { bra_region = reg_bra; val2 = Math.Round(reg_bra.Area, 1); }
-                if (reg_nta != null) { nta_region = reg_nta; val3 = Math.Round(reg_nta.Area, 1); }
-
-                BTA = val1;
-                BRA = val2;
-                NTA = val3;
+                if (reg_bta != null) { bta_region = reg_bta; BTA = Math.Round(reg_bta.Area, 1); }
+                if (reg_bra != null) { bra_region = reg_bra; BRA = Math.Round(reg_bra.Area, 1); }
+                if (reg_nta != null) { nta_region = reg_nta; NTA = Math.Round(reg_nta.Area, 1); }
 
                 _BTA = Utilities.convert_area(doc, BTA);
                 _BRA = Utilities.convert_area(doc, BRA);
@@ -160,10 +155,9 @@ namespace Fi2NG.Model.Classes
         }
 
         /// <summary>
-        /// Here Fi2Room is the generic type parameter, not the class. outExpr must be a plain
-        /// property access, or the casts throw.
+        /// outExpr must be a plain property access, or the casts throw.
         /// </summary>
-        private void set_string_xml_parameter<Fi2Room>(string parameterTag, Element element, Fi2Room target, System.Linq.Expressions.Expression<Func<Fi2Room, string>> outExpr)
+        private void set_string_xml_parameter<T>(string parameterTag, Element element, T target, System.Linq.Expressions.Expression<Func<T, string>> outExpr)
         {
             var standardParameter = ConfigurationManager.standardParameters.FirstOrDefault(p => p.Tag == parameterTag);
 
@@ -197,7 +191,7 @@ namespace Fi2NG.Model.Classes
             }
         }
 
-        private void set_bool_xml_parameter<Fi2Room>(string parameterTag, Element element, Fi2Room target, System.Linq.Expressions.Expression<Func<Fi2Room, bool>> outExpr)
+        private void set_bool_xml_parameter<T>(string parameterTag, Element element, T target, System.Linq.Expressions.Expression<Func<T, bool>> outExpr)
         {
             var standardParameter = ConfigurationManager.standardParameters.FirstOrDefault(p => p.Tag == parameterTag);
 
