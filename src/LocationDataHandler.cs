@@ -75,11 +75,11 @@ namespace Fi2NG
                             string building_description = r_building.IsDescriptionNull() ? "" : r_building.Description;
 
                             //property -> building -> plan
-                            foreach (DsLocation.LocationRow r_cata in (r_building.Object as DsLocation).Location.Rows)
+                            foreach (DsLocation.LocationRow r_floor in (r_building.Object as DsLocation).Location.Rows)
                             {
-                                string cata_guid = r_cata.GUID;
-                                string cata_name = r_cata.IsNameNull() ? "" : r_cata.Name;
-                                string cata_description = r_cata.IsDescriptionNull() ? "" : r_cata.Description;
+                                string floor_guid = r_floor.GUID;
+                                string floor_name = r_floor.IsNameNull() ? "" : r_floor.Name;
+                                string floor_description = r_floor.IsDescriptionNull() ? "" : r_floor.Description;
 
                                 //write the saved values
                                 XElement plan = new XElement("plan",
@@ -89,9 +89,9 @@ namespace Fi2NG
                                         new XElement("Byggnadsbeteckning", building_name),
                                         new XElement("Byggnadsbeskrivning", building_description),
                                         new XElement("Byggnads_GUID", building_guid),
-                                        new XElement("Planbeteckning", cata_name),
-                                        new XElement("Planbenämning", cata_description),
-                                        new XElement("Plan_GUID", cata_guid)
+                                        new XElement("Planbeteckning", floor_name),
+                                        new XElement("Planbenämning", floor_description),
+                                        new XElement("Plan_GUID", floor_guid)
                                         );
                                 xEle.Add(plan);
                             }

@@ -55,8 +55,8 @@ namespace Fi2NG.Model.Classes
                                     {
                                         if(class_designation != null && class_designation.Length > 0)
                                         {
-                                            Parameter familyParam = v.get_Parameter(BuiltInParameter.VIEW_PHASE);
-                                            if (familyParam != null)
+                                            Parameter phaseParam = v.get_Parameter(BuiltInParameter.VIEW_PHASE);
+                                            if (phaseParam != null)
                                             {
                                                 PreviewRegion newPreviewRegion = new PreviewRegion();
                                                 newPreviewRegion.Id = el.Id;
@@ -66,7 +66,7 @@ namespace Fi2NG.Model.Classes
                                                 // The phase comes from the owner view's phase
                                                 // parameter, so a region matches only the rooms of
                                                 // the phase its view shows.
-                                                newPreviewRegion.PhaseId = familyParam.AsElementId();
+                                                newPreviewRegion.PhaseId = phaseParam.AsElementId();
                                                 previewRegions.Add(newPreviewRegion);
                                             }
                                         }
