@@ -486,15 +486,11 @@ namespace Fi2NG.Model
             else
             {
                 CurveLoop cl_2 = curveloops.First();
-                // The start and end points here are taken in pairs from the same endpoints, so the
-                // gap test measures from the end of the last curve to the start of the first.
                 XYZ start_of_first_curve_in_loop = cl_2.First().GetEndPoint(0);
-                XYZ start_of_last_curve_in_loop = cl_2.Last().GetEndPoint(1);
-                XYZ end_of_first_curve_in_loop = cl_2.First().GetEndPoint(0);
                 XYZ end_of_last_curve_in_loop = cl_2.Last().GetEndPoint(1);
                 //create a new line from endpoint of last curve in curveloop to the start
                 //point of the first curve in the curveloop to make it a closed loop if gap exists
-                if (start_of_last_curve_in_loop.DistanceTo(end_of_first_curve_in_loop) > Fi2NG.Model.Classes.ConfigurationManager.uiApp.Application.ShortCurveTolerance)
+                if (end_of_last_curve_in_loop.DistanceTo(start_of_first_curve_in_loop) > Fi2NG.Model.Classes.ConfigurationManager.uiApp.Application.ShortCurveTolerance)
                 {
                     Autodesk.Revit.DB.Line line = Autodesk.Revit.DB.Line.CreateBound(end_of_last_curve_in_loop, start_of_first_curve_in_loop);
                     cl_2.Append(line);
@@ -574,7 +570,7 @@ namespace Fi2NG.Model
             }
 
             List<Autodesk.Revit.DB.Wall> walls = Utilities.get_elements_of_category_in_view(BuiltInCategory.OST_Walls, viewplan, ConfigurationManager.doc)
-                .Where(e => e as Autodesk.Revit.DB.Wall is Autodesk.Revit.DB.Wall).Select(e => e as Autodesk.Revit.DB.Wall).ToList();
+                .OfType<Autodesk.Revit.DB.Wall>().ToList();
             // Only walls thicker than 300 mm are cut. Wall width is in feet, so the limit is
             // converted from millimetres.
             List<Autodesk.Revit.DB.Wall> thickwalls = walls.Where(w => w.Width > 300.0 / ConfigurationManager.convert_ft_to_mm).ToList();
@@ -595,7 +591,6 @@ namespace Fi2NG.Model
                 if ((wall.Location as LocationCurve).Curve is Autodesk.Revit.DB.Line)
                 {
                     Autodesk.Revit.DB.Line line = (c as Autodesk.Revit.DB.Line);
-                    XYZ line_midpoint = c.Evaluate(0.5, true);
                     // Perpendicular offsets of the start and end points give the four corners of a
                     // rectangle along a straight wall.
                     XYZ start = Autodesk.Revit.DB.Transform.CreateTranslation(line.Direction.CrossProduct(XYZ.BasisZ) * width).OfPoint(line_start_orig);
@@ -618,10 +613,6 @@ namespace Fi2NG.Model
                     Autodesk.Revit.DB.Curve inner = arc.CreateOffset(-width, XYZ.BasisZ);
                     IList<XYZ> outterpoints = outter.Tessellate();
                     IList<XYZ> innerpoints = inner.Tessellate();
-                    XYZ endinner = inner.GetEndPoint(0);
-                    XYZ startinner = outter.GetEndPoint(0);
-                    XYZ outterend = outter.GetEndPoint(1);
-                    XYZ innerend = inner.GetEndPoint(1);
 
                     //create a shape for cutting by traversing the outter and inner tessellated outer and innerloops points
 
@@ -727,12 +718,11 @@ namespace Fi2NG.Model
         {
             FilteredElementCollector viewplan_collector = new FilteredElementCollector(ConfigurationManager.doc);
             ElementClassFilter filter = new ElementClassFilter(typeof(ViewPlan));
-            IList<ViewPlan> rndviewplans = viewplan_collector.WherePasses(filter).Cast<ViewPlan>()
+            return viewplan_collector.WherePasses(filter).Cast<ViewPlan>()
                 .Where(x => x.GenLevel != null)
                 .Where(y => y.GenLevel.Id == levelid)
                 .Where(p => p.get_Parameter(BuiltInParameter.VIEW_PHASE).AsElementId() == phaseid)
                 .Where(z => z.GetTypeId() == area_type.Id).ToList();
-            return rndviewplans.Cast<ViewPlan>().ToList();
         }
 
         private ElementId GetCreatePhaseFilter()

@@ -45,15 +45,6 @@ namespace Autodesk.Revit.DB
     {
         public abstract XYZ GetEndPoint(int index);
 
-        /// <summary>
-        /// A point on the curve; a normalized parameter runs from 0 at the start to 1 at the end, a
-        /// raw one is the length along it.
-        /// </summary>
-        public XYZ Evaluate(double parameter, bool normalized)
-        {
-            return PointAt(normalized ? parameter : parameter / Length);
-        }
-
         public abstract double Length { get; }
         public abstract IList<XYZ> Tessellate();
         public abstract Curve CreateReversed();
