@@ -116,11 +116,6 @@ namespace Fi2NG.ViewModel
         {
             get
             {
-                // The product name and version are read but not used, so the title is always the
-                // fixed text.
-                Assembly assembly = Assembly.GetExecutingAssembly();
-                string productName = FileVersionInfo.GetVersionInfo(assembly.Location).ProductName;
-                System.Version version = assembly.GetName().Version;
                 return "Parameter Configuration";
             }
         }

@@ -190,7 +190,6 @@ namespace Fi2NG.ViewModel
             get
             {
                 Assembly assembly = Assembly.GetExecutingAssembly();
-                string productName = FileVersionInfo.GetVersionInfo(assembly.Location).ProductName;
                 System.Version version = assembly.GetName().Version;
                 return "Export Selection" + string.Format(" v{0}.{1}.{2}", version.Major, version.Minor, version.Build);
             }
