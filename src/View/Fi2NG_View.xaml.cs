@@ -8,7 +8,6 @@ using Galberix2Express;
 using WinForms = System.Windows.Forms;
 using WPF = System.Windows.Controls;
 using Autodesk.Revit.UI.Selection;
-using WinForm = System.Windows.Forms;
 using BitMiracle.LibTiff.Classic;
 using System.Text.Json;
 
