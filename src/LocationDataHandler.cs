@@ -37,20 +37,20 @@ namespace Fi2NG
             {
                 // Each DsLocation level holds the rows of the next level down: property, then
                 // building, then floor.
-                DsLocation dslocation2 = new DsLocation();
-                DsLocation dslocation3 = new DsLocation();
-                DsLocation dslocation4 = new DsLocation();
+                DsLocation dslocation_building = new DsLocation();
+                DsLocation dslocation_floor = new DsLocation();
+                DsLocation dslocation_below_floor = new DsLocation();
 
-                dslocation.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Property 1", "Sample Property", dslocation2);
+                dslocation.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Property 1", "Sample Property", dslocation_building);
 
-                dslocation2.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Building 1", "Sample Building", dslocation3);
+                dslocation_building.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Building 1", "Sample Building", dslocation_floor);
 
 
                 // All three floors share one building, so with one property and one building the
                 // file gets three plan elements.
-                dslocation3.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Level 10", "Sample Entrance Floor", dslocation4);
-                dslocation3.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Level 11", "Sample First Floor", dslocation4);
-                dslocation3.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Level 12", "Sample Second Floor", dslocation4);
+                dslocation_floor.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Level 10", "Sample Entrance Floor", dslocation_below_floor);
+                dslocation_floor.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Level 11", "Sample First Floor", dslocation_below_floor);
+                dslocation_floor.Location.AddLocationRow(System.Guid.NewGuid().ToString(), "Level 12", "Sample Second Floor", dslocation_below_floor);
 
             }
 

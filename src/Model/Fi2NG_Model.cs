@@ -402,9 +402,9 @@ namespace Fi2NG.Model
                             //convert to curveloop and add to list
                             CurveLoop cl = new CurveLoop();
                             List<Autodesk.Revit.DB.Curve> curvelist = Albenix_Utilities.CreateCurveListClosed(pointlist);
-                            foreach (Curve item2 in curvelist)
+                            foreach (Curve curve in curvelist)
                             {
-                                cl.Append(item2);
+                                cl.Append(curve);
                             }
                             curveloops.Add(cl);
                         }
