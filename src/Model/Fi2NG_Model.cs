@@ -208,14 +208,14 @@ namespace Fi2NG.Model
 
         private void check_room_params()
         {
-            Element room_1 = ConfigurationManager.doc.GetElement(fi2rooms.First().Id);
+            Element first_room = ConfigurationManager.doc.GetElement(fi2rooms.First().Id);
             // Only the first listed room is checked, on the assumption that all rooms share the
             // same parameters; the check only warns and does not stop the caller.
-            Parameter guid = room_1.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomGUID").ParameterName);
-            Parameter zone = room_1.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomZone").ParameterName);
-            Parameter bta = room_1.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomBTA").ParameterName);
-            Parameter bra = room_1.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomBRA").ParameterName);
-            Parameter nta = room_1.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomNTA").ParameterName);
+            Parameter guid = first_room.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomGUID").ParameterName);
+            Parameter zone = first_room.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomZone").ParameterName);
+            Parameter bta = first_room.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomBTA").ParameterName);
+            Parameter bra = first_room.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomBRA").ParameterName);
+            Parameter nta = first_room.LookupParameter(ConfigurationManager.standardParameters.FirstOrDefault(x => x.Tag == "RoomNTA").ParameterName);
             string fails = "";
             if (guid == null)
             {
@@ -451,9 +451,9 @@ namespace Fi2NG.Model
             // partial loop is then tested with IsOpen below.
             try
             {
-                foreach (Curve item in curvelist)
+                foreach (Curve curve in curvelist)
                 {
-                    cl.Append(item);
+                    cl.Append(curve);
                 }
             }
             catch { }
@@ -485,18 +485,17 @@ namespace Fi2NG.Model
             }
             else
             {
-                CurveLoop cl_2 = curveloops.First();
-                XYZ start_of_first_curve_in_loop = cl_2.First().GetEndPoint(0);
-                XYZ end_of_last_curve_in_loop = cl_2.Last().GetEndPoint(1);
+                XYZ start_of_first_curve_in_loop = cl.First().GetEndPoint(0);
+                XYZ end_of_last_curve_in_loop = cl.Last().GetEndPoint(1);
                 //create a new line from endpoint of last curve in curveloop to the start
                 //point of the first curve in the curveloop to make it a closed loop if gap exists
                 if (end_of_last_curve_in_loop.DistanceTo(start_of_first_curve_in_loop) > Fi2NG.Model.Classes.ConfigurationManager.uiApp.Application.ShortCurveTolerance)
                 {
                     Autodesk.Revit.DB.Line line = Autodesk.Revit.DB.Line.CreateBound(end_of_last_curve_in_loop, start_of_first_curve_in_loop);
-                    cl_2.Append(line);
+                    cl.Append(line);
                 }
 
-                if (!cl_2.IsOpen())
+                if (!cl.IsOpen())
                 {
                     try
                     {
