@@ -259,8 +259,7 @@ namespace Fi2NG.Model.Classes
         /// </summary>
         public static void ApplyParameterConfigurations(string json)
         {
-            IList<IList<StandardParameter>> loadedConfigurations = new List<IList<StandardParameter>>();
-            loadedConfigurations = JsonSerializer.Deserialize<IList<IList<StandardParameter>>>(json);
+            IList<IList<StandardParameter>> loadedConfigurations = JsonSerializer.Deserialize<IList<IList<StandardParameter>>>(json);
 
             // Index 0 holds the standard mappings and index 1 the selected custom
             // ones, matching the order used when saving.
