@@ -33,12 +33,7 @@ namespace Fi2NG.Model
                 Curve next = null;
                 foreach (Curve curve in remaining)
                 {
-                    if (curve.GetEndPoint(0).DistanceTo(end) < tolerance)
-                    {
-                        next = curve;
-                        break;
-                    }
-                    if (curve.GetEndPoint(1).DistanceTo(end) < tolerance)
+                    if (curve.GetEndPoint(0).DistanceTo(end) < tolerance || curve.GetEndPoint(1).DistanceTo(end) < tolerance)
                     {
                         next = curve;
                         break;
